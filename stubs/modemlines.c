@@ -1,0 +1,29 @@
+/* Stand-in for the modem lines of a serial port, for a pseudo-terminal under Mono.
+ * Mono's SerialPort.Open sets DTR and RTS through ioctl, which a pseudo-terminal refuses
+ * with ENOTTY. Loaded with LD_PRELOAD, this wraps ioctl: a modem-line request that fails
+ * so returns 0 (TIOCMGET: no line set); all else goes to the real call. */
+#define _GNU_SOURCE
+#include <dlfcn.h>
+#include <errno.h>
+#include <stdarg.h>
+#include <sys/ioctl.h>
+
+int ioctl(int fd, unsigned long request, ...)
+{
+    static int (*real_ioctl)(int, unsigned long, void *);
+    va_list args;
+    va_start(args, request);
+    void *arg = va_arg(args, void *);
+    va_end(args);
+    if (!real_ioctl)
+        real_ioctl = (int (*)(int, unsigned long, void *))dlsym(RTLD_NEXT, "ioctl");
+    int result = real_ioctl(fd, request, arg);
+    if (result == -1 && (errno == ENOTTY || errno == EINVAL)
+        && (request == TIOCMGET || request == TIOCMSET || request == TIOCMBIS || request == TIOCMBIC))
+    {
+        if (request == TIOCMGET)
+            *(int *)arg = 0;
+        return 0;
+    }
+    return result;
+}
