@@ -158,8 +158,8 @@ namespace syvaVo
             // Truncates to tenths. Because of binary rounding, 2.85 can become 28 rather than 29.
             int iris = (int)(diris*10);
 
-            if (iris > MAX_IRIS_OPEN)             iris = MAX_FOCUS;            
-            if (iris < MIN_IRIS_CLOSED)            iris = MIN_FOCUS;
+            if (iris > MAX_IRIS_OPEN)             iris = MAX_IRIS_OPEN;            
+            if (iris < MIN_IRIS_CLOSED)            iris = MIN_IRIS_CLOSED;
 
             write_Lens("ms " + iris.ToString() + newline);
         }

@@ -88,6 +88,18 @@ namespace syvaVo
         }
 
         [Fact]
+        public void SetsAnIrisBeyondEitherEndToThatEnd()
+        {
+            open(-100);
+            Lens.initFocus();
+            Lens.initIris();
+            Lens.setirisAbsolute(40.0);
+            Assert.Equal(22.0, Lens.getCurrentIris());
+            Lens.setirisAbsolute(1.4);
+            Assert.Equal(2.8, Lens.getCurrentIris());
+        }
+
+        [Fact]
         public void IdentifiesTheLens()
         {
             open(-100);
