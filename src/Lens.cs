@@ -229,7 +229,7 @@ namespace syvaVo
         {
             // Waits for the reply to arrive. ReadExisting returns only what is already buffered,
             // which may be an empty or partial string.
-            System.Threading.Thread.Sleep(200);
+            System.Threading.Thread.Sleep(delay);
             DATA_RECEIVED = mySerialPORT.ReadExisting();
             return DATA_RECEIVED;
         }
