@@ -122,7 +122,7 @@ namespace syvaVo
             string[] temp = DATA_RECEIVED.Split(',');
             // Field 2 of the "ad" reply is the current position, also in tenths.
             CURRENT_IRIS = int.Parse(temp[2]);
-            return (double)CURRENT_IRIS / 10.0;
+            return CURRENT_IRIS / 10.0;
         }
         public static int getFocusFar()
         {
